@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using JCDoodlePlugin.Service;
-using JCDoodlePlugin.Utils;
 
 namespace JCDoodlePlugin
 {

@@ -9,6 +9,21 @@ namespace JCDoodlePlugin.Service
     internal class JCDoodleAction
     {
         /// <summary>
+        /// 涂鸦控件使用的操作类型，取自 JCDoodleConstants
+        /// </summary>
+        internal static class DoodleAction
+        {
+            internal const int PaintDrag = JCDoodleConstants.ACTION_DRAW;
+            internal const int PaintDrag_Eraser = JCDoodleConstants.ACTION_ERASER;
+            internal const int PaintClear = JCDoodleConstants.ACTION_CLEAR;
+            internal const int PaintUndo = JCDoodleConstants.ACTION_UNDO;
+            /// <summary>
+            /// 文字注释没有内置的编码，取 ACTION_EXTRA_BASE 之上的第一个
+            /// </summary>
+            internal const int PaintNotation = JCDoodleConstants.ACTION_EXTRA_BASE + 1;
+        }
+
+        /// <summary>
         /// Immutable once built: every field is copied from a Builder in the private constructor
         /// and only exposed through getters, so use JCDoodleAction.Builder to create one.
         /// </summary>
