@@ -37,9 +37,6 @@ namespace JCDoodlePlugin
             InitializeComponent();
 
             CurrentControl = this;
-            // The canvas width is not yet set from the layout here, so the start thickness depends
-            // on the width the canvas has before loading.
-            CurrentBrushThickness = FromLogicWidth(InitBrushThickness);
 
             this.DoodlePresenter = JCManager.Shared.DoodlePresenter;
         }
@@ -63,6 +60,8 @@ namespace JCDoodlePlugin
             // real drawing area.
             this.DoodleCanvas.Width = this.ActualWidth;
             this.DoodleCanvas.Height = this.ActualHeight;
+            // The start thickness needs the canvas width, so it is computed once the canvas is sized.
+            CurrentBrushThickness = FromLogicWidth(InitBrushThickness);
 
             this.LoadDrawActionCaches();
         }
@@ -202,8 +201,12 @@ namespace JCDoodlePlugin
             }
         }
 
+        /** 只清除本端的内容：本端创建的操作不设置 UserId，其他成员的操作带有发送者的 UserId */
         internal void CleanScreen()
         {
+            this.DoodlePresenter.DoodleActionCaches.RemoveAll(action => string.IsNullOrEmpty(action.UserId));
+            this.DoodleCanvas.Children.Clear();
+            this.LoadDrawActionCaches();
         }
         
         /** 清空当前的所有内容 */
@@ -229,9 +232,14 @@ namespace JCDoodlePlugin
             return true;
         }
 
+        /// <summary>
+        /// The window is layered, so a fully transparent canvas lets the mouse through to the
+        /// desktop; while drawing is on the canvas is all but transparent so that it gets the mouse.
+        /// </summary>
         internal void DoodleEnabled(bool enabled)
         {
             this.DoodleCanvas.IsEnabled = enabled;
+            this.DoodleCanvas.Background = enabled ? new SolidColorBrush(Color.FromArgb(0x01, 0xFF, 0xFF, 0xFF)) : Brushes.Transparent;
         }
         
         internal void Undo_Executed(object sender, ExecutedRoutedEventArgs e)

@@ -159,6 +159,7 @@ namespace JCDoodlePlugin
             {
                 DoodleView.Eraser = false;
                 eraserButton.IsChecked = false;
+                DoodleView.DoodleEnabled(true);
             }
 
             if (_fontsizeset != null)
@@ -207,15 +208,17 @@ namespace JCDoodlePlugin
             if (DoodleView != null)
             {
                 DoodleView.Eraser = true;
+                DoodleView.DoodleEnabled(true);
             }
         }
 
+        /// <summary>
+        /// Opens the popup beside the clear button, where the user chooses to clear only their own
+        /// strokes or all of them.
+        /// </summary>
         private void CleanScreen_click(object sender, RoutedEventArgs e)
         {
-            if (DoodleView != null)
-            {
-                DoodleView.ClearAll();
-            }
+            popup.IsOpen = true;
         }
 
         /// <summary>
@@ -268,13 +271,24 @@ namespace JCDoodlePlugin
 
         private void TextButton_Click(object sender, RoutedEventArgs e)
         {
+            if (textButton.IsChecked == true)
+            {
+                DoodleControl.CurrentControl.DoodleEnabled(true);
+            }
             DoodleControl.CurrentControl
                 .TextNotation(textButton.IsChecked == true);
         }
 
+        /// <summary>
+        /// Turns drawing off so the mouse goes through the overlay to the desktop; choosing a
+        /// colour, the eraser or text notes turns it back on.
+        /// </summary>
         private void MouseButton_Click(object sender, RoutedEventArgs e)
         {
-
+            if (DoodleView != null)
+            {
+                DoodleView.DoodleEnabled(false);
+            }
         }
 
         internal void DownloadButton_Click(object sender, RoutedEventArgs e)
@@ -313,9 +327,9 @@ namespace JCDoodlePlugin
                         {
                             //从屏幕上复制（截图）一个与指定坐标相同大小的图像到Graphics的成员image当中去。
                             gh.CopyFromScreen(gLeft, gTop, 0, 0, image.Size);
-                            // Image.Save without a format argument writes PNG here, whichever
-                            // extension is chosen in the filter.
-                            image.Save(dialog.FileName);
+                            // Saves in the format of the chosen filter; FilterIndex starts at 1.
+                            System.Drawing.Imaging.ImageFormat[] formats = { System.Drawing.Imaging.ImageFormat.Png, System.Drawing.Imaging.ImageFormat.Jpeg, System.Drawing.Imaging.ImageFormat.Bmp };
+                            image.Save(dialog.FileName, formats[dialog.FilterIndex - 1]);
                         }
                     }
                 }

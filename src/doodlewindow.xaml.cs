@@ -15,6 +15,8 @@ namespace JCDoodlePlugin
         /// </summary>
         DoodleTool _doodleTool = null;
 
+        private bool _destroying = false;
+
         /// <summary>
         /// The window and the toolbar copy each other's visibility, so showing or hiding either one
         /// moves both.
@@ -57,12 +59,15 @@ namespace JCDoodlePlugin
             InitializeComponent();
             UpdateSizeForDesktopShare();
 
-            // Closing is cancelled and the window hidden, so Show can reuse it; Destroy leaves
-            // this handler in place.
+            // Closing is cancelled and the window hidden, so Show can reuse it; only Destroy really
+            // closes it.
             Closing += (object s, CancelEventArgs e) =>
             {
-                e.Cancel = true;
-                this.Hide();
+                if (!_destroying)
+                {
+                    e.Cancel = true;
+                    this.Hide();
+                }
             };
         }
 
@@ -85,6 +90,9 @@ namespace JCDoodlePlugin
         /// </summary>
         internal void Destroy()
         {
+            // Hidden first, so that the close below changes no visibility and builds no new
+            // toolbar.
+            this.Hide();
             if (_doodleTool != null)
             {
                 _doodleTool.Close();
@@ -92,6 +100,7 @@ namespace JCDoodlePlugin
 
                 doodleControl.ClearAll();
             }
+            _destroying = true;
             this.Close();
         }
     }
