@@ -70,6 +70,20 @@ namespace JCDoodlePlugin
 
         private void DoodleCanvas_MouseDown(object sender, MouseButtonEventArgs e)
         {
+            // In text mode a click places a text box, or ends the typing in the open one.
+            if (this._isTextNotation)
+            {
+                if (this._textBox != null)
+                {
+                    this.EndTextInput();
+                }
+                else
+                {
+                    this.AddTextBox(e.GetPosition(this.DoodleCanvas));
+                }
+                e.Handled = true;
+                return;
+            }
 
             var startPoint = e.GetPosition(this.DoodleCanvas);
             var collection = new PointCollection() { startPoint };
@@ -119,9 +133,16 @@ namespace JCDoodlePlugin
 
         private void TextBlock_LeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            // Pressing a note starts its drag, not a stroke.
+            this._clickedTextBlock = (FrameworkElement)sender;
+            this._targetLocation = new Point(Canvas.GetLeft(this._clickedTextBlock), Canvas.GetTop(this._clickedTextBlock));
+            this._isInDrag = true;
+            e.Handled = true;
         }
 
         private bool _isInDrag = false;
+        private bool _isTextNotation = false;
+        private TextBox _textBox;
 
         #endregion
 
@@ -137,6 +158,28 @@ namespace JCDoodlePlugin
             if (_isInDrag)
             {
                 var actionCaches = this.DoodlePresenter.DoodleActionCaches;
+                // The moved note gets an action at its new logic point in the old one's place.
+                var oldAction = (JCDoodleAction)this._clickedTextBlock.Tag;
+                Point logicPoint = this.ToLogicPoint(this._targetLocation);
+                var newAction = new JCDoodleAction.Builder(oldAction.ActionType)
+                    .UserId(oldAction.UserId)
+                    .PageId(oldAction.PageId)
+                    .PaintColor(oldAction.PaintColor)
+                    .PaintStrokeWidth(oldAction.PaintStrokeWidth)
+                    .UserDefine(oldAction.UserDefine)
+                    .AddActionPoint(0, (float)logicPoint.X, (float)logicPoint.Y)
+                    .Build();
+                int index = actionCaches.IndexOf(oldAction);
+                if (index >= 0)
+                {
+                    actionCaches[index] = newAction;
+                }
+                this._clickedTextBlock.Tag = newAction;
+                Canvas.SetLeft(this._clickedTextBlock, this._targetLocation.X);
+                Canvas.SetTop(this._clickedTextBlock, this._targetLocation.Y);
+                this._clickedTextBlock = null;
+                this._isInDrag = false;
+                e.Handled = true;
             }
         }
 
@@ -264,6 +307,45 @@ namespace JCDoodlePlugin
 
         internal void TextNotation(bool open)
         {
+            this.EndTextInput();
+            this._isTextNotation = open;
+        }
+
+        /** 在点击处放置输入框 */
+        private void AddTextBox(Point point)
+        {
+            this._textBox = new TextBox();
+            this._textBox.Style = this.AddThicknessAndColor(null, typeof(TextBox));
+            Canvas.SetLeft(this._textBox, point.X);
+            Canvas.SetTop(this._textBox, point.Y);
+            this.DoodleCanvas.Children.Add(this._textBox);
+            this._textBox.Focus();
+        }
+
+        /** 结束输入：非空的文字成为注释并缓存，空的不留下任何内容 */
+        private void EndTextInput()
+        {
+            if (this._textBox == null)
+            {
+                return;
+            }
+            TextBox textBox = this._textBox;
+            this._textBox = null;
+            this.DoodleCanvas.Children.Remove(textBox);
+            if (string.IsNullOrEmpty(textBox.Text))
+            {
+                return;
+            }
+
+            Point logicPoint = this.ToLogicPoint(new Point(Canvas.GetLeft(textBox), Canvas.GetTop(textBox)));
+            var action = new JCDoodleAction.Builder(JCDoodleAction.DoodleAction.PaintNotation)
+                .PaintColor(((SolidColorBrush)textBox.Foreground).Color)
+                .PaintStrokeWidth(this.ToLogicWidth((float)textBox.FontSize))
+                .AddActionPoint(0, (float)logicPoint.X, (float)logicPoint.Y)
+                .UserDefine(textBox.Text)
+                .Build();
+            this.DoodlePresenter.DoodleActionCaches.Add(action);
+            this.AddTextNotationFromAction(action);
         }
 
         private Style AddThicknessAndColor(Style style, Type type)
@@ -378,7 +460,14 @@ namespace JCDoodlePlugin
 
             foreach (var action in caches)
             {
-                handleDrawAction(action);
+                if (action.ActionType == JCDoodleAction.DoodleAction.PaintNotation)
+                {
+                    this.AddTextNotationFromAction(action);
+                }
+                else
+                {
+                    handleDrawAction(action);
+                }
             }
         }
 
@@ -455,19 +544,32 @@ namespace JCDoodlePlugin
         #region Annotation
         private void OnReceiveTextNotation(JCDoodleAction action)
         {
+            this.AddTextNotationFromAction(action);
         }
 
         private void OnReceiveClear(JCDoodleAction action)
         {
+            this.ClearAll();
         }
 
+        /** 显示文字注释：TextBlock 放在注释的逻辑点处，并在 Tag 中保留它的操作 */
         private void AddTextNotationFromAction(JCDoodleAction action)
         {
+            var point = action.IntervalPointList[0];
+            TextBlock textBlock = new TextBlock();
+            textBlock.Text = action.UserDefine;
+            textBlock.Tag = action;
+            textBlock.Style = this.AddThicknessAndColor((Style)this.Resources[typeof(TextBlock)], typeof(TextBlock), this.FromLogicWidth(action.PaintStrokeWidth), action.PaintColor);
+            Point realPoint = this.FromLogicPoint(double.Parse(point[1]), double.Parse(point[2]));
+            Canvas.SetLeft(textBlock, realPoint.X);
+            Canvas.SetTop(textBlock, realPoint.Y);
+            this.DoodleCanvas.Children.Add(textBlock);
         }
         #endregion
 
         private void OnReceiveUndo(JCDoodleAction action)
         {
+            this.Undo_Executed(null, null);
         }
     }
 }
