@@ -318,8 +318,9 @@ namespace JCDoodlePlugin
             this._textBox.Style = this.AddThicknessAndColor(null, typeof(TextBox));
             Canvas.SetLeft(this._textBox, point.X);
             Canvas.SetTop(this._textBox, point.Y);
+            // Focused once it is laid out, since a box just added to the canvas is not yet visible.
+            this._textBox.Loaded += (object s, RoutedEventArgs e) => ((TextBox)s).Focus();
             this.DoodleCanvas.Children.Add(this._textBox);
-            this._textBox.Focus();
         }
 
         /** 结束输入：非空的文字成为注释并缓存，空的不留下任何内容 */
