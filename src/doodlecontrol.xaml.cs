@@ -282,7 +282,7 @@ namespace JCDoodlePlugin
         internal void DoodleEnabled(bool enabled)
         {
             this.DoodleCanvas.IsEnabled = enabled;
-            this.DoodleCanvas.Background = enabled ? new SolidColorBrush(Color.FromArgb(0x01, 0xFF, 0xFF, 0xFF)) : Brushes.Transparent;
+            this.DoodleCanvas.Background = enabled ? (Brush)this.Resources["EnabledBackground"] : Brushes.Transparent;
         }
         
         internal void Undo_Executed(object sender, ExecutedRoutedEventArgs e)
