@@ -193,6 +193,7 @@ namespace JCDoodlePlugin
             }
 
             DEVMODE dm = new DEVMODE();
+            dm.dmSize = (UInt16)Marshal.SizeOf(typeof(DEVMODE));
             // ENUM_CURRENT_SETTINGS (-1) reads the mode in use now, in physical pixels, without
             // DPI scaling.
             WindowsApi.EnumDisplaySettings(displayDevice.DeviceName, (int)DEVMODE_SETTINGS.ENUM_CURRENT_SETTINGS, ref  dm);
