@@ -110,8 +110,7 @@ namespace JCDoodlePlugin
                     if (this._line.Points.Count == 480)
                     {
                         this.SendLine();
-                        var startPoint = e.GetPosition(this.DoodleCanvas);
-                        var collection = new PointCollection() { startPoint };
+                        var collection = new PointCollection() { point };
                         this._line = PointsToLine(collection, this.Eraser ? Colors.White : CurrentBrushColor, CurrentBrushThickness);
                         this.DoodleCanvas.Children.Add(this._line);
                     }
