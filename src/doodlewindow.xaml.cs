@@ -80,9 +80,9 @@ namespace JCDoodlePlugin
             this.Width = SystemParameters.PrimaryScreenWidth;
             this.Height = SystemParameters.PrimaryScreenHeight;
 
-            System.Windows.Rect _rs = SystemParameters.WorkArea;
-            Left = _rs.Right - this.Width;
-            Top = _rs.Bottom - this.Height;
+            System.Windows.Rect workArea = SystemParameters.WorkArea;
+            Left = workArea.Right - this.Width;
+            Top = workArea.Bottom - this.Height;
         }
 
         /// <summary>
