@@ -130,7 +130,7 @@ namespace JCDoodlePlugin
         private Point _targetLocation;
         private FrameworkElement _clickedTextBlock;
 
-        private void TextBlock_LeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        private void TextBlock_LeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Pressing a note starts its drag, not a stroke.
             this._clickedTextBlock = (FrameworkElement)sender;

@@ -15,7 +15,7 @@ namespace JCDoodlePlugin
         /// Setting this also repaints the colour button and, once DoodleView is attached, pushes
         /// the colour to the drawing surface; before that only the field and the button change.
         /// </summary>
-        internal System.Windows.Media.Color CurrentBrushColor
+        internal Color CurrentBrushColor
         {
             get
             { 
@@ -98,7 +98,7 @@ namespace JCDoodlePlugin
             this.Width = spBtns.ActualWidth;
         }
 
-        private System.Windows.Media.Color _currentBrushColor = System.Windows.Media.Colors.Red;
+        private Color _currentBrushColor = Colors.Red;
         private ColorSet _colorset = null;
         private FontSizeSet _fontsizeset = null;
 
@@ -186,7 +186,7 @@ namespace JCDoodlePlugin
                 {
                     if (!string.IsNullOrEmpty(color))
                     {
-                        this.CurrentBrushColor = (System.Windows.Media.Color)ColorConverter.ConvertFromString(color);
+                        this.CurrentBrushColor = (Color)ColorConverter.ConvertFromString(color);
                     }
                     if(_colorset != null)
                     {
